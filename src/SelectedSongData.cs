@@ -1,0 +1,7 @@
+/// <summary>
+/// Carries the chosen song index from SongSelect into GamePlay.
+/// </summary>
+public class SelectedSongData
+{
+    public static int SelectedSongIndex;
+}
