@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Starts cam_SongSelect.py from the PythonCode folder next to Assets, and kills it when the app
