@@ -73,7 +73,7 @@ public static class Program
         foreach (GameObject g in Engine.Live().Where(g => g.activeInHierarchy))
         {
             var shown = g.GetComponent<SpriteRenderer>() is SpriteRenderer s && s.enabled && s.sprite != null
-                ? $"sprite {s.sprite.name} {s.sprite.rect.width}x{s.sprite.rect.height} alpha {s.color.a:0.##} order {s.sortingOrder}" : "";
+                ? $"{("sprite " + s.sprite.name).Trim()} {s.sprite.rect.width}x{s.sprite.rect.height} alpha {s.color.a:0.##} order {s.sortingOrder}" : "";
             if (g.GetComponent<TextMeshProUGUI>() is TextMeshProUGUI text)
                 shown += $" text \"{text.text.Replace("\n", " ")}\" alpha {text.alpha:0.##}";
             if (g.GetComponent<Image>() is Image image)
