@@ -119,7 +119,7 @@ public class JobTests
         GameObject Coolbomb(int lane) => Engine.Live().Single(g => g.name == "Coolbomb(Clone)" && g.transform.position.x == lane - 2);
 
         // Perfect, after a press in another lane and a press that the lane's earlier note, 200 ms or more off, passes on.
-        var perfect = chart.First(n => n.end == 0 && n.hit > 4000);
+        var perfect = chart.First(n => n.end == 0 && n.hit > 4000 && chart.Any(m => m.lane == n.lane && m.hit < n.hit && n.hit - m.hit < 5000));
         int otherLane = Enumerable.Range(0, 4).First(l => l != perfect.lane && !chart.Any(m => m.lane == l && System.Math.Abs(m.hit - perfect.hit) < 150));
         var earlier = chart.Last(n => n.lane == perfect.lane && n.hit < perfect.hit);
         game.MusicTo(perfect.hit);

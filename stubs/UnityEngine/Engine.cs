@@ -132,7 +132,7 @@ namespace UnityEngine
         {
             if (active) { Wake(g); return; }
             if (g.prefab || building != null) return;
-            foreach (GameObject o in Tree(g).Where(o => o.activeSelf))
+            foreach (GameObject o in Tree(g).Where(o => o == g || o.activeSelf))
                 foreach (MonoBehaviour b in o.components.OfType<MonoBehaviour>())
                     if (b.awoken && b.enabled) b.Call("OnDisable");
             routines.RemoveAll(r => Tree(g).Contains(r.owner.gameObject));

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static Vector3 zero => new(0, 0, 0);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
-        public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
     }
 
     /// <summary>Unity's conventions: Euler angles in degrees, applied z, then x, then y.</summary>
