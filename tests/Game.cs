@@ -42,7 +42,7 @@ sealed class Game : IDisposable
     /// <summary>Steps until the song's timeline reaches the given ms.</summary>
     public void MusicTo(float ms)
     {
-        while (Music < ms) Engine.Step((float)Math.Min(0.05, (ms - Music) / 1000));
+        for (int frames = 0; Music < ms && frames < 100000; frames++) Engine.Step((float)Math.Min(0.05, (ms - Music) / 1000));
     }
 
     public static int Playing(string path)

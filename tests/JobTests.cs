@@ -195,7 +195,7 @@ public class JobTests
         using var game = new Game("GamePlay", song: 0);
         int length = AudioManager.Instance.GetMusicLength();
         float last = 0;
-        while (game.Scene == "GamePlay")
+        while (game.Scene == "GamePlay" && last < length)
         {
             last = Game.Music;
             game.Frames(1, 0.1f);
