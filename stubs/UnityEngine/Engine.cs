@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         class Routine { public MonoBehaviour owner; public IEnumerator body; public int frame; public double scaledAt, realAt; }
 
-        static readonly Dictionary<string, Action> scenes = new(StringComparer.OrdinalIgnoreCase);
+        static readonly Dictionary<string, Action> scenes = new();
         static readonly List<GameObject> objects = new();
         static readonly List<Object> doomed = new();
         static List<Routine> routines = new();
@@ -132,10 +132,11 @@ namespace UnityEngine
         {
             if (active) { Wake(g); return; }
             if (g.prefab || building != null) return;
-            foreach (GameObject o in Tree(g).Where(o => o == g || o.activeSelf))
+            List<GameObject> tree = Tree(g).ToList();
+            foreach (GameObject o in tree.Where(o => o == g || o.activeSelf))
                 foreach (MonoBehaviour b in o.components.OfType<MonoBehaviour>())
                     if (b.awoken && b.enabled) b.Call("OnDisable");
-            routines.RemoveAll(r => Tree(g).Contains(r.owner.gameObject));
+            routines.RemoveAll(r => tree.Contains(r.owner.gameObject));
         }
 
         internal static void Destroy(Object obj)
