@@ -13,6 +13,7 @@ public class ImageReceiver_GamePlay : MonoBehaviour
     private NetworkStream stream;
     private byte[] sizeBuffer = new byte[4];
     private Texture2D currentTexture;
+    private Sprite currentSprite;
 
     private SpriteRenderer spriteRenderer;
 
@@ -117,15 +118,23 @@ public class ImageReceiver_GamePlay : MonoBehaviour
     {
         while (true)
         {
-            if (stream == null)
+            // Waits a frame while no bytes have arrived, so a slow camera doesn't stall the game.
+            if (stream == null || !stream.DataAvailable)
             {
                 yield return null;
+                continue;
             }
 
             try
             {
-                // Reads block the main thread, so each frame waits for the whole message.
-                int read = stream.Read(sizeBuffer, 0, 4);
+                // Once bytes arrive, the rest of the message is read before the frame goes on.
+                int read = 0;
+                while (read < 4)
+                {
+                    int r = stream.Read(sizeBuffer, read, 4 - read);
+                    if (r <= 0) break;
+                    read += r;
+                }
                 if (read < 4)
                     break;
 
@@ -149,19 +158,21 @@ public class ImageReceiver_GamePlay : MonoBehaviour
                 // GPU memory.
                 if (currentTexture != null)
                     Destroy(currentTexture);
+                if (currentSprite != null)
+                    Destroy(currentSprite);
 
                 // The 2x2 size is a placeholder; LoadImage resizes the texture to the decoded
                 // image.
                 currentTexture = new Texture2D(2, 2);
                 if (currentTexture.LoadImage(imageData))
                 {
-                    Sprite sprite = Sprite.Create(currentTexture,
+                    currentSprite = Sprite.Create(currentTexture,
                         new Rect(0, 0, currentTexture.width, currentTexture.height),
                         new Vector2(0.5f, 0.5f));
 
                     if (spriteRenderer != null)
                     {
-                        spriteRenderer.sprite = sprite;
+                        spriteRenderer.sprite = currentSprite;
                         spriteRenderer.color = Color.white; // 불투명
                         spriteRenderer.sortingOrder = 100;  // 위에 렌더링
                         spriteRenderer.enabled = true;

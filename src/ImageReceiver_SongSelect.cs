@@ -16,6 +16,7 @@ public class ImageReceiver_SongSelect : MonoBehaviour
     private byte[] sizeBuffer = new byte[4];
 
     private Texture2D currentTexture; // 이전 텍스처를 해제하기 위한 참조
+    private Sprite currentSprite;
     private int port = 12346;         // 포트 조정해 둠
 
     void Awake()
@@ -50,7 +51,14 @@ public class ImageReceiver_SongSelect : MonoBehaviour
         {
             try
             {
-                stream.Read(sizeBuffer, 0, 4);
+                // The length too may come in more than one Read.
+                int got = 0;
+                while (got < 4)
+                {
+                    int r = stream.Read(sizeBuffer, got, 4 - got);
+                    if (r <= 0) return;
+                    got += r;
+                }
                 // BitConverter uses the machine's byte order for the length prefix.
                 int msgSize = BitConverter.ToInt32(sizeBuffer, 0);
                 byte[] imageData = new byte[msgSize];
@@ -71,12 +79,14 @@ public class ImageReceiver_SongSelect : MonoBehaviour
                     Destroy(currentTexture);
                     currentTexture = null;
                 }
+                if (currentSprite != null)
+                    Destroy(currentSprite);
 
                 // 새 텍스처 생성 및 로드
                 currentTexture = new Texture2D(2, 2);
                 if (currentTexture.LoadImage(imageData))
                 {
-                    Sprite newSprite = Sprite.Create(
+                    currentSprite = Sprite.Create(
                         currentTexture,
                         new Rect(0, 0, currentTexture.width, currentTexture.height),
                         new Vector2(0.5f, 0.5f)
@@ -84,7 +94,7 @@ public class ImageReceiver_SongSelect : MonoBehaviour
 
                     if (spriteRenderer != null)
                     {
-                        spriteRenderer.sprite = newSprite;
+                        spriteRenderer.sprite = currentSprite;
                     }
                 }
             }
@@ -100,7 +110,7 @@ public class ImageReceiver_SongSelect : MonoBehaviour
         spriteRenderer = target;
     }
 
-    private void OnApplicationQuit()
+    private void OnDestroy()
     {
         if (currentTexture != null)
         {

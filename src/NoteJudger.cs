@@ -121,14 +121,16 @@ public class NoteJudger : MonoBehaviour
             else
             {
                 Debug.Log("Miss!");
+                // Released too early: the hold is judged over, so the end window below can't count it.
+                isStarted = false;
             }
         }
             
         //endtime 기준 유예 시간
         if (isLongNote && isStarted)
         {
-            // Releasing within 100 ms of the end time counts as a successful finish and removes
-            // the note.
+            // Releasing within 100 ms of the end time, after holding until then, counts as a
+            // successful finish and removes the note.
             if (endOffset < accuracy[1])
             {
                 if (!Input.GetKey(GetKey(noteData.lanenum)))
@@ -145,6 +147,7 @@ public class NoteJudger : MonoBehaviour
                 Debug.Log("롱노트 종료 실패!");
                 longnoteacc = 2;
                 animationManager.Coolbomb(noteData.lanenum, longnoteacc);
+                Destroy(gameObject);
             }
         }
     }

@@ -73,7 +73,12 @@ public class PythonLauncher : MonoBehaviour
             pythonProcess.BeginOutputReadLine();
             pythonProcess.BeginErrorReadLine();
         }
-        catch {}
+        catch (Exception e)
+        {
+            UnityEngine.Debug.LogError("❌ Python 실행 실패: " + e.Message);
+            pythonProcess.Dispose();
+            pythonProcess = null;
+        }
     }
 
     // Unity 종료 시 Python 프로세스도 종료

@@ -80,6 +80,8 @@ public class PythonLauncher_GamePlay : MonoBehaviour
         catch (Exception ex)
         {
             UnityEngine.Debug.LogError("❌ Python 실행 실패: " + ex.Message);
+            pythonProcess.Dispose();
+            pythonProcess = null;
         }
     }
 

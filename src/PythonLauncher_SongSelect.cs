@@ -5,8 +5,8 @@ using UnityEngine;
 using Debug = UnityEngine.Debug;
 
 /// <summary>
-/// Starts cam_SongSelect.py from the PythonCode folder next to Assets, and kills it when the app
-/// quits.
+/// Starts cam_SongSelect.py from the PythonCode folder next to Assets, and kills it when the
+/// launcher is destroyed: on leaving the scene or when the app quits.
 /// </summary>
 public class PythonLauncher_SongSelect : MonoBehaviour
 {
@@ -50,10 +50,12 @@ public class PythonLauncher_SongSelect : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError("[PythonLauncher] ❌ 실행 실패: " + e.Message);
+            pythonProcess.Dispose();
+            pythonProcess = null;
         }
     }
 
-    private void OnApplicationQuit()
+    private void OnDestroy()
     {
         // Only a process that is still running is killed.
         if (pythonProcess != null && !pythonProcess.HasExited)

@@ -72,6 +72,12 @@ public class SelectSong : MonoBehaviour
         RotateSongOnPlaying();
     }
 
+    void OnDestroy()
+    {
+        // Leaving the scene by the menu leaves the preview paused; it is stopped and released here.
+        StopPreview();
+    }
+
     void SpawnPointsOnCircle()
     {
         for (int i = 0; i < pointCount; i++)

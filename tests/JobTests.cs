@@ -144,7 +144,17 @@ public class JobTests
         Assert.Equal(1, Count("🔴 Miss!"));
         Assert.NotNull(Game.Note(miss.hit));
 
-        var hold = chart.First(n => n.end > 0 && n.hit > miss.hit + 500);
+        // A long note let go well before its end is no success: it stays, as a missed note does.
+        var early = chart.First(n => n.end > 0 && n.hit > miss.hit + 500);
+        game.MusicTo(early.hit);
+        Engine.Press(Key(early.lane));
+        game.MusicTo(early.hit + 200);
+        Engine.Release(Key(early.lane));
+        game.MusicTo(early.end);
+        Assert.NotNull(Game.Note(early.hit));
+        Assert.Equal(0, Count("롱노트 종료 성공!"));
+
+        var hold = chart.First(n => n.end > 0 && n.hit > early.end + 500);
         game.MusicTo(hold.hit);
         Engine.Press(Key(hold.lane));
         game.Frames(1, 0);
