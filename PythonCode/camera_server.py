@@ -29,7 +29,7 @@ def serve(port):
     newest = {"frame": None, "count": 0}
     changed = threading.Condition()
 
-    def send_to(connection, address):
+    def send_to(connection, client_port):
         sent = 0
         with connection:
             while True:
@@ -39,7 +39,7 @@ def serve(port):
                 try:
                     connection.sendall(struct.pack("=i", len(frame)) + frame)
                 except OSError:
-                    print(f"receiver {address} gone", flush=True)
+                    print(f"receiver {client_port} gone", flush=True)
                     return
 
     def accept():
